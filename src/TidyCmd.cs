@@ -83,7 +83,7 @@ namespace TidyCmd
 						String fileName = Path.GetFileName(filePat);
 						// A pattern naming no existing file is split on backslashes, and each
 						// piece is resolved as a directory or a directory wildcard by GetPath.
-						String[] dirs = dirName.Split('\\');
+						String[] dirs = dirName.Split(new Char[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
 						GetPath(dirs, 0, fileName);
 					}
 				}
@@ -833,6 +833,7 @@ namespace TidyCmd
 							errs = "Unknown option or value:" + name + " " + value;
 							mConfig.GetPossibleValues(name, ref errs);
 						}
+						value = String.Empty;
 						break;
 				}
 				if (!String.IsNullOrEmpty(errs))

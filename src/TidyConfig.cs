@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using System.Linq;
 
@@ -206,6 +208,119 @@ namespace TidyCmd
 			string css1Type = Default;
 			this.Set(updTidy.Options, css1Type);
 			return cssResult;
+		}
+	}
+	/// <summary>
+	/// The TidyOptions property that holds an option.
+	/// </summary>
+	public class TidyAndOptionProp
+	{
+		public PropertyInfo mPropertyInfo;
+	}
+	/// <summary>
+	/// The table of configuration options, read from the command line and from config files.
+	/// </summary>
+	public class TidyConfig
+	{
+		private static readonly String[] sBoolPicks = { "no, false", "yes, true" };
+		public static readonly TidyOptionImpl[] sOptions =
+		{
+			new ParseBool(TidyOptionId.eIndentContent, TidyConfigCategory.ePrettyPrint, "indent", TidyOptionType.eBoolean, false, sBoolPicks),
+			new ParseBool(TidyOptionId.eUpperCaseTags, TidyConfigCategory.eMarkup, "uppercase-tags", TidyOptionType.eBoolean, false, sBoolPicks),
+			new ParseBool(TidyOptionId.eMakeClean, TidyConfigCategory.eMarkup, "clean", TidyOptionType.eBoolean, false, sBoolPicks),
+			new ParseBool(TidyOptionId.eNumEntities, TidyConfigCategory.eMarkup, "numeric-entities", TidyOptionType.eBoolean, false, sBoolPicks),
+			new ParseBool(TidyOptionId.eHideEndTags, TidyConfigCategory.eMarkup, "hide-endtags", TidyOptionType.eBoolean, false, sBoolPicks),
+			new ParseBool(TidyOptionId.eXmlTags, TidyConfigCategory.eMarkup, "input-xml", TidyOptionType.eBoolean, false, sBoolPicks),
+			new ParseBool(TidyOptionId.eXmlOut, TidyConfigCategory.eMarkup, "output-xml", TidyOptionType.eBoolean, false, sBoolPicks),
+			new ParseBool(TidyOptionId.eXhtmlOut, TidyConfigCategory.eMarkup, "output-xhtml", TidyOptionType.eBoolean, false, sBoolPicks),
+			new ParseCharEnc(TidyOptionId.eInCharEncoding, TidyConfigCategory.eEncoding, "input-encoding", TidyOptionType.ePickList,
+				new System.Text.UTF8Encoding(false), new String[] { "raw", "ascii", "latin0", "latin1", "utf8" }),
+			new ParseAutoBool(TidyOptionId.eBodyOnly, TidyConfigCategory.eMarkup, "show-body-only", TidyOptionType.ePickList,
+				TidyTriState.eNo, new String[] { "no, false", "yes, true", "auto" }),
+			new ParseDocType(TidyOptionId.eDocType, TidyConfigCategory.eMarkup, "doctype", TidyOptionType.ePickList,
+				TidyDoctypeModes.eAuto, new String[] { "omit", "auto", "strict", "loose, transitional" }),
+			new ParseCSS1Selector(TidyOptionId.eCSSPrefix, TidyConfigCategory.eMarkup, "css-prefix", TidyOptionType.eString, "c", new String[0])
+		};
+		/// <summary>
+		/// Maps each option id to the TidyOptions property named as the id without its leading e.
+		/// </summary>
+		public static readonly Dictionary<TidyOptionId, TidyAndOptionProp> sOptAndPropDic = sOptions.ToDictionary(opt => opt.m_id,
+			opt => new TidyAndOptionProp() { mPropertyInfo = typeof(TidyOptions).GetProperty(opt.m_id.ToString().Substring(1)) });
+
+		private static TidyOptionImpl FindOption(String name)
+		{
+			return sOptions.FirstOrDefault(opt => opt.m_name.Equals(name, StringComparison.OrdinalIgnoreCase));
+		}
+
+		public static String GetOptionName(TidyOptionId id)
+		{
+			return sOptions.First(opt => opt.m_id == id).m_name;
+		}
+
+		/// <summary>
+		/// Sets the option called name from value; false for an unknown name or a bad value.
+		/// </summary>
+		public Boolean Parse(Tidy tidy, String name, String value)
+		{
+			TidyOptionImpl option = FindOption(name);
+			return option != null && option.Parse(tidy, value);
+		}
+
+		/// <summary>
+		/// Reads "name: value" lines, skipping blank lines and # comments.
+		/// </summary>
+		public Boolean LoadConfig(Tidy tidy, String file, out String errMsg)
+		{
+			errMsg = String.Empty;
+			String[] lines;
+			try
+			{
+				lines = File.ReadAllLines(file);
+			}
+			catch (Exception ex)
+			{
+				errMsg = "Cannot read config file " + file + ": " + ex.Message;
+				return false;
+			}
+			for (Int32 idx = 0; idx != lines.Length; ++idx)
+			{
+				String line = lines[idx].Trim();
+				if (line.Length == 0 || line.StartsWith("#"))
+					continue;
+				Int32 colon = line.IndexOf(':');
+				if (colon < 0 || !Parse(tidy, line.Substring(0, colon).Trim(), line.Substring(colon + 1).Trim()))
+				{
+					errMsg = String.Format("Bad option at line {0} of {1}: {2}", idx + 1, file, line);
+					return false;
+				}
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// Writes each option with its type and current value.
+		/// </summary>
+		public void ShowConfig(Tidy tidy, TextWriter writer)
+		{
+			foreach (TidyOptionImpl option in sOptions)
+			{
+				object value = option.Get(tidy.Options);
+				if (value is System.Text.Encoding)
+					value = ((System.Text.Encoding)value).WebName;
+				else if (value is Enum)
+					value = value.ToString().Substring(1);
+				writer.WriteLine("{0,-20} {1,-10} {2}", option.m_name, option.m_type.ToString().Substring(1), value);
+			}
+		}
+
+		/// <summary>
+		/// Appends the pick list of the option called name.
+		/// </summary>
+		public void GetPossibleValues(String name, ref String errs)
+		{
+			TidyOptionImpl option = FindOption(name);
+			if (option != null && option.m_pickList.Length != 0)
+				errs += "\nPossible values: " + String.Join(" | ", option.m_pickList);
 		}
 	}
 }
