@@ -814,7 +814,7 @@ namespace TidyCmd
 						mTidy.Options.XhtmlOut = true;
 						break;
 					case "ashtml":
-						mTidy.Options.XhtmlOut = true;
+						mTidy.Options.XhtmlOut = false;
 						break;
 					// encoding options
 					case "raw":

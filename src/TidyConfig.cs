@@ -108,8 +108,8 @@ namespace TidyCmd
 			get { return Default.ToString(); }
 		}
 		/// <summary>
-		/// Names must match exactly, ignoring case. If none match, the default encoding is still
-		/// stored and false is returned.
+		/// Names must match exactly, ignoring case; a pick-list name stands for the encoding named
+		/// after it. If none match, the default encoding is still stored and false is returned.
 		/// </summary>
 		public override Boolean Parse(Tidy updTidy, String inStr)
 		{
@@ -119,6 +119,9 @@ namespace TidyCmd
 			{
 				parseOk = false;
 				String matchTo = inStr.ToLower();
+				foreach (String pick in m_pickList)
+					if (pick.StartsWith(matchTo + ","))
+						matchTo = pick.Substring(pick.IndexOf(',') + 1).Trim();
 				foreach (System.Text.EncodingInfo info in System.Text.Encoding.GetEncodings())
 				{
 					if (info.Name.ToLower().Equals(matchTo))
@@ -234,7 +237,7 @@ namespace TidyCmd
 			new ParseBool(TidyOptionId.eXmlOut, TidyConfigCategory.eMarkup, "output-xml", TidyOptionType.eBoolean, false, sBoolPicks),
 			new ParseBool(TidyOptionId.eXhtmlOut, TidyConfigCategory.eMarkup, "output-xhtml", TidyOptionType.eBoolean, false, sBoolPicks),
 			new ParseCharEnc(TidyOptionId.eInCharEncoding, TidyConfigCategory.eEncoding, "input-encoding", TidyOptionType.ePickList,
-				new System.Text.UTF8Encoding(false), new String[] { "raw", "ascii", "latin0", "latin1", "utf8" }),
+				new System.Text.UTF8Encoding(false), new String[] { "raw, iso-8859-1", "ascii, us-ascii", "latin0, iso-8859-15", "latin1, iso-8859-1", "utf8, utf-8" }),
 			new ParseAutoBool(TidyOptionId.eBodyOnly, TidyConfigCategory.eMarkup, "show-body-only", TidyOptionType.ePickList,
 				TidyTriState.eNo, new String[] { "no, false", "yes, true", "auto" }),
 			new ParseDocType(TidyOptionId.eDocType, TidyConfigCategory.eMarkup, "doctype", TidyOptionType.ePickList,

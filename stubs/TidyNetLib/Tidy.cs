@@ -5,11 +5,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 
 using AngleSharp.Dom;
 using AngleSharp.Html.Dom;
 using AngleSharp.Html.Dom.Events;
 using AngleSharp.Html.Parser;
+using AngleSharp.Xml.Parser;
 
 namespace TidyNetLib
 {
@@ -67,13 +69,30 @@ namespace TidyNetLib
 			mContentLength = encoding.GetByteCount(text);
 
 			List<TidyMessage> found = new List<TidyMessage>();
-			HtmlParser parser = new HtmlParser(new HtmlParserOptions() { IsKeepingSourceReferences = true });
-			parser.Error += (sender, ev) =>
+			IDocument document;
+			if (mOptions.XmlTags)
 			{
-				HtmlErrorEvent error = (HtmlErrorEvent)ev;
-				found.Add(new TidyMessage(MessageLevel.eWarn, error.Position.Line, error.Position.Column, error.Message));
-			};
-			IHtmlDocument document = parser.ParseDocument(text);
+				try
+				{
+					document = new XmlParser(new XmlParserOptions() { IsKeepingSourceReferences = true }).ParseDocument(text);
+				}
+				catch (XmlParseException ex)
+				{
+					messages.Add(new TidyMessage(MessageLevel.eError, ex.Position.Line, ex.Position.Column, ex.Message));
+					mNodeCounts.Clear();
+					return;
+				}
+			}
+			else
+			{
+				HtmlParser parser = new HtmlParser(new HtmlParserOptions() { IsKeepingSourceReferences = true });
+				parser.Error += (sender, ev) =>
+				{
+					HtmlErrorEvent error = (HtmlErrorEvent)ev;
+					found.Add(new TidyMessage(MessageLevel.eWarn, error.Position.Line, error.Position.Column, error.Message));
+				};
+				document = parser.ParseDocument(text);
+			}
 
 			foreach (IElement element in document.All.Where(el => el is IHtmlUnknownElement))
 			{
@@ -87,7 +106,7 @@ namespace TidyNetLib
 
 			mNodeCounts = document.All.GroupBy(el => el.LocalName).ToDictionary(group => group.Key, group => group.Count());
 
-			byte[] bytes = encoding.GetBytes(new TidyWriter(mOptions).Write(document));
+			byte[] bytes = encoding.GetBytes(new TidyWriter(mOptions).Write(document, Regex.IsMatch(text, @"<body[\s>]", RegexOptions.IgnoreCase)));
 			output.Write(bytes, 0, bytes.Length);
 			output.Flush();
 		}
