@@ -75,7 +75,7 @@ namespace TidyCmd
 			{
 				foreach (String filePat in mProgArgs.filePats)   // from name value on command line
 				{
-					if (File.Exists(filePat))
+					if (File.Exists(filePat) || PathType(filePat, filePat) == PathTypes.eWeb)
 						TidyFile(filePat);
 					else
 					{
@@ -154,12 +154,15 @@ namespace TidyCmd
 		}
 
 		/// <summary>
-		/// Returns the absolute path, or the input unchanged if FileInfo rejects it.
+		/// Returns the absolute path, or the input unchanged if it is a web URL or FileInfo rejects
+		/// it.
 		/// </summary>
 		private string FullPath(string inFile)
 		{
 			try
 			{
+				if (PathType(inFile, inFile) == PathTypes.eWeb)
+					return inFile;
 				FileInfo file = new FileInfo(inFile);
 				return file.FullName;
 			}

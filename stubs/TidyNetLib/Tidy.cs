@@ -34,6 +34,7 @@ namespace TidyNetLib
 
 		private TidyOptions mOptions = new TidyOptions();
 		private List<DocSummary> mSummaries = new List<DocSummary>();
+		private Stack<DocSummary> mUnsized = new Stack<DocSummary>();
 		private Int64 mContentLength;
 		private Dictionary<String, Int32> mNodeCounts = new Dictionary<String, Int32>();
 
@@ -43,9 +44,10 @@ namespace TidyNetLib
 		}
 
 		/// <summary>
-		/// Length in bytes of the last parsed document. Setting it after Summarize replaces the
-		/// length recorded for the last summarized document, as for a web page whose server gave
-		/// its length.
+		/// Length in bytes of the last parsed document. A value set after Summarize is the length
+		/// that a web server gave: it replaces the one recorded for the latest summarized document
+		/// not yet given one, so that pages tidied in between, as linked pages are, keep theirs. A
+		/// negative value, an unknown length, keeps the parsed one.
 		/// </summary>
 		public Int64 ContentLength
 		{
@@ -53,8 +55,12 @@ namespace TidyNetLib
 			set
 			{
 				mContentLength = value;
-				if (mSummaries.Count != 0)
-					mSummaries[mSummaries.Count - 1].mLength = value;
+				if (mUnsized.Count != 0)
+				{
+					DocSummary summary = mUnsized.Pop();
+					if (value >= 0)
+						summary.mLength = value;
+				}
 			}
 		}
 
@@ -109,6 +115,32 @@ namespace TidyNetLib
 			byte[] bytes = encoding.GetBytes(new TidyWriter(mOptions).Write(document, Regex.IsMatch(text, @"<body[\s>]", RegexOptions.IgnoreCase)));
 			output.Write(bytes, 0, bytes.Length);
 			output.Flush();
+
+			CollectResources(document);
+		}
+
+		/// <summary>
+		/// Adds the document's img sources, a hrefs and a names to the Options sets, and each class
+		/// that its style elements define to Options.Styles with the number of elements using it.
+		/// </summary>
+		private void CollectResources(IDocument document)
+		{
+			foreach (IElement element in document.QuerySelectorAll("img[src]"))
+				mOptions.ImgSrcSet.Add(element.GetAttribute("src"));
+			foreach (IElement element in document.QuerySelectorAll("a[href]"))
+				mOptions.AHrefSet.Add(element.GetAttribute("href"));
+			foreach (IElement element in document.QuerySelectorAll("a[name]"))
+				mOptions.ANameSet.Add(element.GetAttribute("name"));
+			foreach (IElement style in document.QuerySelectorAll("style"))
+			{
+				// Only the selectors are searched: comments and declaration blocks are dropped.
+				String selectors = Regex.Replace(style.TextContent, @"/\*.*?\*/|\{[^}]*\}", " ", RegexOptions.Singleline);
+				foreach (Match match in Regex.Matches(selectors, @"\.(-?[_a-zA-Z][_a-zA-Z0-9-]*)"))
+				{
+					String name = match.Groups[1].Value;
+					mOptions.Styles[name] = document.All.Count(element => element.ClassList.Contains(name));
+				}
+			}
 		}
 
 		/// <summary>
@@ -126,14 +158,16 @@ namespace TidyNetLib
 		/// </summary>
 		public void Summarize(String path, TidyMessageCollection messages)
 		{
-			mSummaries.Add(new DocSummary()
+			DocSummary summary = new DocSummary()
 			{
 				mPath = path,
 				mLength = mContentLength,
 				mErrors = messages.Count(msg => msg.Level == MessageLevel.eError),
 				mWarnings = messages.Count(msg => msg.Level == MessageLevel.eWarn),
 				mInfos = messages.Count(msg => msg.Level == MessageLevel.eInfo)
-			});
+			};
+			mSummaries.Add(summary);
+			mUnsized.Push(summary);
 		}
 
 		/// <summary>
