@@ -11,11 +11,6 @@ namespace TidyNetLib
 	/// </summary>
 	public class TidyOptions
 	{
-		private HashSet<String> mImgSrcSet = new HashSet<String>();
-		private HashSet<String> mAHrefSet = new HashSet<String>();
-		private HashSet<String> mANameSet = new HashSet<String>();
-		private Dictionary<String, Int32> mStyles = new Dictionary<String, Int32>();
-
 		public TidyOptions()
 		{
 			InCharEncoding = new UTF8Encoding(false);
@@ -44,29 +39,29 @@ namespace TidyNetLib
 		/// <summary>
 		/// The src of each img element.
 		/// </summary>
-		public HashSet<String> ImgSrcSet { get { return mImgSrcSet; } }
+		public HashSet<String> ImgSrcSet { get; } = new HashSet<String>();
 		/// <summary>
 		/// The href of each a element.
 		/// </summary>
-		public HashSet<String> AHrefSet { get { return mAHrefSet; } }
+		public HashSet<String> AHrefSet { get; } = new HashSet<String>();
 		/// <summary>
 		/// The name of each a element.
 		/// </summary>
-		public HashSet<String> ANameSet { get { return mANameSet; } }
+		public HashSet<String> ANameSet { get; } = new HashSet<String>();
 		/// <summary>
 		/// Each class defined in a style element, with the number of elements that name it.
 		/// </summary>
-		public Dictionary<String, Int32> Styles { get { return mStyles; } }
+		public Dictionary<String, Int32> Styles { get; } = new Dictionary<String, Int32>();
 
 		/// <summary>
 		/// Empties the collected resources; the settings stay.
 		/// </summary>
 		public void Clear()
 		{
-			mImgSrcSet.Clear();
-			mAHrefSet.Clear();
-			mANameSet.Clear();
-			mStyles.Clear();
+			ImgSrcSet.Clear();
+			AHrefSet.Clear();
+			ANameSet.Clear();
+			Styles.Clear();
 		}
 	}
 }

@@ -37,7 +37,6 @@ namespace TidyNetLib
 		private const String sLooseDoctype = "<!DOCTYPE HTML PUBLIC \"-//W3C//DTD HTML 4.01 Transitional//EN\" \"http://www.w3.org/TR/html4/loose.dtd\">";
 
 		private TidyOptions mOptions;
-		private Boolean mXmlIn;
 		private Boolean mXmlOut;
 		private StringBuilder mOut = new StringBuilder();
 		private Int32 mLineStart;                   // index in mOut where the current line begins
@@ -49,7 +48,6 @@ namespace TidyNetLib
 		public TidyWriter(TidyOptions options)
 		{
 			mOptions = options;
-			mXmlIn = options.XmlTags;
 			mXmlOut = options.XmlTags || options.XmlOut || options.XhtmlOut;
 		}
 
@@ -59,7 +57,7 @@ namespace TidyNetLib
 		/// </summary>
 		public String Write(IDocument document, Boolean hasBodyTag)
 		{
-			if (mOptions.MakeClean && !mXmlIn)
+			if (mOptions.MakeClean && !mOptions.XmlTags)
 				Clean(document);
 
 			Boolean bodyOnly = (mOptions.BodyOnly == TidyTriState.eYes) || (mOptions.BodyOnly == TidyTriState.eAuto && !hasBodyTag);
@@ -69,7 +67,7 @@ namespace TidyNetLib
 			}
 			else
 			{
-				if (mOptions.XmlOut || mXmlIn)
+				if (mOptions.XmlOut || mOptions.XmlTags)
 					Emit("<?xml version=\"1.0\" encoding=\"" + mOptions.InCharEncoding.WebName + "\"?>\n");
 				String doctype = DoctypeText(document.Doctype);
 				if (doctype != null)
@@ -95,7 +93,7 @@ namespace TidyNetLib
 					return sLooseDoctype;
 				case TidyDoctypeModes.eAuto:
 					if (doctype == null)
-						return mXmlIn ? null : "<!DOCTYPE html>";
+						return mOptions.XmlTags ? null : "<!DOCTYPE html>";
 					String text = "<!DOCTYPE " + doctype.Name;
 					if (!String.IsNullOrEmpty(doctype.PublicIdentifier))
 						text += " PUBLIC \"" + doctype.PublicIdentifier + "\"";
@@ -174,7 +172,7 @@ namespace TidyNetLib
 					WriteElement((IElement)node, depth);
 					break;
 				case NodeType.Text:
-					WriteText(node, depth);
+					WriteText(node);
 					break;
 				case NodeType.Comment:
 					Emit("<!--" + node.TextContent + "-->");
@@ -184,12 +182,12 @@ namespace TidyNetLib
 
 		private Boolean IsBlock(INode node)
 		{
-			return mOptions.IndentContent && mPreDepth == 0 && node is IElement && (mXmlIn || sBlockElements.Contains(((IElement)node).LocalName));
+			return mOptions.IndentContent && mPreDepth == 0 && node is IElement && (mOptions.XmlTags || sBlockElements.Contains(((IElement)node).LocalName));
 		}
 
 		private void WriteElement(IElement element, Int32 depth)
 		{
-			String name = mXmlIn ? element.NodeName : element.LocalName;
+			String name = mOptions.XmlTags ? element.NodeName : element.LocalName;
 			if (mOptions.UpperCaseTags && !mXmlOut)
 				name = name.ToUpper();
 			Boolean block = IsBlock(element);
@@ -207,7 +205,7 @@ namespace TidyNetLib
 					Emit(" " + attr.Name + "=\"" + Escape(attr.Value.Length == 0 ? attr.Name : attr.Value, true) + "\"");
 			}
 
-			Boolean empty = mXmlIn ? !element.HasChildNodes : sVoidElements.Contains(element.LocalName);
+			Boolean empty = mOptions.XmlTags ? !element.HasChildNodes : sVoidElements.Contains(element.LocalName);
 			if (empty)
 			{
 				Emit(mXmlOut ? " />" : ">");
@@ -215,13 +213,13 @@ namespace TidyNetLib
 			else
 			{
 				Emit(">");
-				if (!mXmlIn && sRawTextElements.Contains(element.LocalName))
+				if (!mOptions.XmlTags && sRawTextElements.Contains(element.LocalName))
 				{
 					Emit(element.TextContent);
 				}
 				else
 				{
-					Boolean pre = !mXmlIn && element.LocalName == "pre";
+					Boolean pre = !mOptions.XmlTags && element.LocalName == "pre";
 					mPreDepth += pre ? 1 : 0;
 					Boolean blockContent = block && element.Children.Any(IsBlock);
 					if (blockContent)
@@ -242,14 +240,9 @@ namespace TidyNetLib
 		/// Writes text escaped. When indenting, outside pre, its white space is collapsed and
 		/// dropped at the start of a line.
 		/// </summary>
-		private void WriteText(INode node, Int32 depth)
+		private void WriteText(INode node)
 		{
 			String text = node.TextContent;
-			if (node.Parent != null && !mXmlIn && sRawTextElements.Contains(node.Parent.NodeName.ToLower()))
-			{
-				Emit(text);
-				return;
-			}
 			if (mOptions.IndentContent && mPreDepth == 0)
 			{
 				text = Regex.Replace(text, "[ \t\r\n]+", " ");

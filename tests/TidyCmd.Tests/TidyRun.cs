@@ -13,6 +13,10 @@ namespace TidyCmd.Tests
 		public String mOut;
 		public String mErr;
 		public Int32 mExitCode;
+		/// <summary>
+		/// The HTML_TIDY config file of later runs.
+		/// </summary>
+		public String mEnvConfig;
 
 		public TidyRun()
 		{
@@ -64,10 +68,5 @@ namespace TidyCmd.Tests
 			}
 			return this;
 		}
-
-		/// <summary>
-		/// The HTML_TIDY config file of later runs.
-		/// </summary>
-		public String mEnvConfig;
 	}
 }
