@@ -91,9 +91,10 @@ namespace TidyCmd
                 }
                 catch (DirectoryNotFoundException)
                 {
-                    // This creates the folder but leaves the writer null, so the message that
-                    // triggered this Open is dropped; the next Open retries and succeeds.
+                    // This creates the folder and opens again, so the message that triggered this
+                    // Open is kept.
                     Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+                    return Open();
                 }
                 catch (Exception ex)
                 {
@@ -147,10 +148,10 @@ namespace TidyCmd
 
             if (ConsoleErrorOutput)
             {
+                ConsoleColor prevColor = Console.ForegroundColor;
                 Console.ForegroundColor = ConsoleColor.Red;
                 Console.WriteLine(dateMsg);
-                // Resets to White, not to the console's previous color.
-                Console.ForegroundColor = ConsoleColor.White;
+                Console.ForegroundColor = prevColor;
             }
         }
 

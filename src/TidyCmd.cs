@@ -84,7 +84,9 @@ namespace TidyCmd
 						// A pattern naming no existing file is split on backslashes, and each
 						// piece is resolved as a directory or a directory wildcard by GetPath.
 						String[] dirs = dirName.Split(new Char[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
+						var saveDir = Environment.CurrentDirectory;
 						GetPath(dirs, 0, fileName);
+						Environment.CurrentDirectory = saveDir;
 					}
 				}
 			}
@@ -139,7 +141,9 @@ namespace TidyCmd
 					var info = new DirectoryInfo(dirs[dirIdx]);
 					Environment.CurrentDirectory = info.FullName;
 				}
-				else foreach (String subDir in Directory.GetDirectories(@".\", dirs[dirIdx]))
+				else
+				{
+					foreach (String subDir in Directory.GetDirectories(@".\", dirs[dirIdx]))
 					{
 						var saveDir = Environment.CurrentDirectory;
 						var info = new DirectoryInfo(subDir);
@@ -147,9 +151,11 @@ namespace TidyCmd
 						GetPath(dirs, dirIdx + 1, filePat);
 						Environment.CurrentDirectory = saveDir;
 					}
+					// Each match has walked the rest of the pattern.
+					return;
+				}
 			}
-			// This also runs after the loop has ended, so files are gathered at every level
-			// reached, not only at the deepest one.
+			// Files are gathered only at the deepest level.
 			GetFiles(filePat);
 		}
 
@@ -176,11 +182,6 @@ namespace TidyCmd
 			//
 			// prepare for parsing the specified file
 			inFile = FullPath(inFile);
-			if (mProgArgs.modify)
-			{
-				mProgArgs.outFile = inFile + ".tmp";
-				mOutput = new FileStream(mProgArgs.outFile, FileMode.Create, FileAccess.Write);
-			}
 
 			{
 				String msg = String.Empty;
@@ -407,7 +408,7 @@ namespace TidyCmd
 							Boolean okPage = (Boolean)LoadPage(inFile, url, ref msgPage);
 							if (RealError(okPage, msgPage))
 							{
-								if (okPage)
+								if (!okPage)
 									mMsgOut.WriteLine(mMsgColors[MessageLevel.eError], url + " " + msgPage);
 								else if (mProgArgs.Showing(Pargs.Show.eStd))
 									mMsgOut.WriteLine(mMsgColors[MessageLevel.eInfo], url + " " + msgPage);
@@ -509,9 +510,8 @@ namespace TidyCmd
 					{
 						if (okImage)
 						{
-							// The file is decoded only to prove it is a valid image; the Image is
-							// not disposed.
-							Image img = Image.FromFile(mLocalPath);
+							// The file is decoded only to prove it is a valid image.
+							Image.FromFile(mLocalPath).Dispose();
 							return new WebCmd.WebInfo()
 							{
 								mValid = true,
@@ -574,6 +574,11 @@ namespace TidyCmd
 						if (okPage && mPageLoadCmd.ValidPath(basePath, mLocalPath, mProgArgs.loadHrefs, ref msg))
 						{
 							Stream input = new FileStream(mLocalPath, FileMode.Open, FileAccess.Read);
+							if (mProgArgs.modify)
+							{
+								mProgArgs.outFile = mLocalPath + ".tmp";
+								mOutput = new FileStream(mProgArgs.outFile, FileMode.Create, FileAccess.Write);
+							}
 
 							TidyStream(input, mLocalPath);
 
@@ -640,7 +645,7 @@ namespace TidyCmd
 
 			public Boolean ShowingDef
 			{
-				get { return (show == (int)Show.eStd); }
+				get { return ((show & (int)Show.eStd) == (int)Show.eStd); }
 			}
 			public Boolean Showing(Show flag)
 			{
@@ -669,7 +674,7 @@ namespace TidyCmd
 			public void SetShowing(Show flag)
 			{
 				if (ShowingDef)
-					show = ((int)flag);
+					show = ((show & ~(int)Show.eStd) | (int)flag);
 				else
 					show |= (int)flag;
 			}

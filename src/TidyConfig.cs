@@ -105,7 +105,7 @@ namespace TidyCmd
 		}
 		public override String DefaultStr
 		{
-			get { return Default.ToString(); }
+			get { return Default.WebName; }
 		}
 		/// <summary>
 		/// Names must match exactly, ignoring case; a pick-list name stands for the encoding named
@@ -203,12 +203,12 @@ namespace TidyCmd
 			get { return Default.ToString(); }
 		}
 		/// <summary>
-		/// The input only decides success; the default selector is always the value stored.
+		/// An empty input stores the default selector and returns false.
 		/// </summary>
 		public override Boolean Parse(Tidy updTidy, String inStr)
 		{
 			Boolean cssResult = (!String.IsNullOrEmpty(inStr));
-			string css1Type = Default;
+			string css1Type = (cssResult ? inStr : Default);
 			this.Set(updTidy.Options, css1Type);
 			return cssResult;
 		}

@@ -230,9 +230,11 @@ namespace TidyCmd
             // Relative to the current directory, so the file lands wherever the tool is run from,
             // and an existing copy is overwritten.
             string refFile = @".\tidy-ref.html";
-            TextWriter outStr = new StreamWriter(refFile);
-            outStr.Write(inStr.ReadToEnd());
-            outStr.Close();
+            using (inStr)
+            using (TextWriter outStr = new StreamWriter(refFile))
+            {
+                outStr.Write(inStr.ReadToEnd());
+            }
             // Process.Start with a file path opens it in the shell's associated program, usually
             // the default browser.
             System.Diagnostics.Process.Start(refFile);

@@ -49,13 +49,13 @@ namespace TidyCmd
             }
             else
             {
-                // Host-less file URIs pass only for .htm, .html or .xhtml, matched by substring of
-                // the list; they return without setting msg.
+                // Host-less file URIs pass only for .htm, .html or .xhtml, matched against each
+                // entry of the list; they return without setting msg.
                 if (fileUri.IsFile)
                 {
                     string ext = Path.GetExtension(fileUri.AbsolutePath).ToLower();
                     const string urlExtensions = ".htm|.html|.xhtml";
-                    return urlExtensions.Contains(ext);
+                    return urlExtensions.Split('|').Contains(ext);
                 }
                 else
                     msg = MissingHostName;

@@ -39,6 +39,9 @@ namespace TidyCmd.Tests
 			mRun.Run("-inFile=sub*/*.htm");
 			Assert.Contains(inSub, mRun.mErr);
 			Assert.Contains(inSub2, mRun.mErr);
+			Assert.DoesNotContain(top, mRun.mErr);
+			mRun.Run("-input=sub/*.htm", "-inFile=sub2/*.htm");
+			Assert.Contains(inSub2, mRun.mErr);
 		}
 
 		[Fact]
@@ -52,6 +55,10 @@ namespace TidyCmd.Tests
 			mRun.Run("-modify", "m.htm");
 			Assert.Contains("&amp; chips", mRun.Read("m.htm"));
 			Assert.False(File.Exists(Path.Combine(mRun.mDir, "m.htm.tmp")));
+			mRun.Write("links.htm", "<p><a href=\"page.htm\">page</a></p>");
+			mRun.Run("-modify", "-loadhrefs", "links.htm");
+			Assert.Contains("&amp; chips", mRun.Read("page.htm"));
+			Assert.Contains("<body>", mRun.Read("links.htm"));
 		}
 
 		[Fact]

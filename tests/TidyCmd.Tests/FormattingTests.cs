@@ -44,9 +44,9 @@ namespace TidyCmd.Tests
 		public void UpperAndCleanRewriteTheElements()
 		{
 			String output = mRun.Run("-upper", "-clean", "--css-prefix", "x", "page.htm").mOut;
-			Assert.Contains("<DIV class=\"c1\">Centered <SPAN class=\"c2\">red</SPAN></DIV>", output);
-			Assert.Contains("<P><SPAN class=\"c3\">no break</SPAN><BR>after</P>", output);
-			Assert.Contains(".c1 { text-align: center }\n.c2 { color: red }\n.c3 { white-space: nowrap }\n</STYLE></HEAD>", output);
+			Assert.Contains("<DIV class=\"x1\">Centered <SPAN class=\"x2\">red</SPAN></DIV>", output);
+			Assert.Contains("<P><SPAN class=\"x3\">no break</SPAN><BR>after</P>", output);
+			Assert.Contains(".x1 { text-align: center }\n.x2 { color: red }\n.x3 { white-space: nowrap }\n</STYLE></HEAD>", output);
 			Assert.DoesNotContain("CENTER", output);
 		}
 
