@@ -282,7 +282,7 @@ namespace TidyCmd
 						if (PathType(inFile, imgUrl) == PathTypes.eData)
 							pathName = imgUrl.Substring(0, imgUrl.IndexOf(','));
 
-						if (RealError((Boolean)okImage, msgImg))
+						if (RealError(okImage, msgImg))
 						{
 							mMsgOut.WriteLine(mMsgColors[MessageLevel.eError], "Unreachable image:" + pathName + " " + msgImg);
 						}
@@ -405,7 +405,7 @@ namespace TidyCmd
 							String msgPage = String.Empty;
 							// LoadPage recurses into TidyStream, which overwrites the shared
 							// fields mMessages, mLocalPath and Options.
-							Boolean okPage = (Boolean)LoadPage(inFile, url, ref msgPage);
+							Boolean okPage = LoadPage(inFile, url, ref msgPage);
 							if (RealError(okPage, msgPage))
 							{
 								if (!okPage)
@@ -553,7 +553,7 @@ namespace TidyCmd
 				case PathTypes.eFile:
 					break;
 				case PathTypes.eWeb:
-					okPage = (Boolean)mPageTestCmd.LoadPage(basePath, urlPath, ref msg, mProgArgs.testUrls, "", null);
+					okPage = mPageTestCmd.LoadPage(basePath, urlPath, ref msg, mProgArgs.testUrls, "", null);
 					break;
 			}
 			return okPage;
@@ -600,7 +600,7 @@ namespace TidyCmd
 				case PathTypes.eWeb:
 					WebCmd.WebInfo webInfo = mPageLoadCmd.LoadPage(basePath, urlPath, ref msg,
 						mProgArgs.loadHrefs, "text/html", new WebCmd.ProcData(TidyStream));
-					if ((Boolean)webInfo && (webInfo.contentLength != 0))
+					if (webInfo && (webInfo.contentLength != 0))
 					{
 						// A nonzero length reported by the server is passed to Tidy before the
 						// summary.
