@@ -11,7 +11,7 @@ namespace TidyCmd
 			ConsoleColor saveColor = Console.ForegroundColor;
 			try
 			{
-				TidyCmd tidy = new TidyCmd(args);
+				new TidyCmd(args);
 			}
 			catch (Exception ex)
 			{

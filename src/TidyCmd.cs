@@ -169,8 +169,7 @@ namespace TidyCmd
 			{
 				if (PathType(inFile, inFile) == PathTypes.eWeb)
 					return inFile;
-				FileInfo file = new FileInfo(inFile);
-				return file.FullName;
+				return new FileInfo(inFile).FullName;
 			}
 			catch (Exception)
 			{ }
@@ -870,8 +869,7 @@ namespace TidyCmd
 		{
 			try
 			{
-				FileInfo fio = new FileInfo(path);
-				return fio.Length;
+				return new FileInfo(path).Length;
 			}
 			catch { }
 			return 0;

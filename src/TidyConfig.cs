@@ -85,8 +85,7 @@ namespace TidyCmd
 			// Options are read and set by reflection, through the property mapped to m_id.
 			TidyAndOptionProp tao = TidyConfig.sOptAndPropDic[this.m_id];		// find PropertyInfo in TidyOptions class using the OptionId
 			MethodInfo methGet = tao.mPropertyInfo.GetGetMethod();				// get method reference for getting propery value
-			object getObj = methGet.Invoke(options, null);						// call TidyOptions getter with no arguments
-			return getObj;
+			return methGet.Invoke(options, null);								// call TidyOptions getter with no arguments
 		}
 		public void Set(TidyOptions options, object objValue)
 		{

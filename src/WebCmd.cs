@@ -22,8 +22,7 @@ namespace TidyCmd
         /// <returns></returns>
         protected Uri MakeUri(Uri baseUri, String filePath)
         {
-            Uri fileUri = new Uri(baseUri, filePath);
-            return fileUri;
+            return new Uri(baseUri, filePath);
         }
 
 
